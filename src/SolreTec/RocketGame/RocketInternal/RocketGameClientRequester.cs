@@ -1,0 +1,55 @@
+using Google.Protobuf;
+using org.ElvoMex.Tools.Internal.Proto.Common;
+using SolreTec.Common.Internal.Client;
+using SolreTec.Common.Internal.Middleware;
+using org.ElvoMex.Core.Model;
+using org.ElvoMex.Tools.Internal;
+using ZalmeNo.Internal.Proto.Stellar;
+using UniRx;
+
+namespace SolreTec.RocketGame.RocketInternal
+{
+	public class RocketGameClientRequester : AGameClientRequester
+	{
+		private readonly PModule _gameModule = PModule.PGamesPilot;
+
+		public RocketGameClientRequester(DynamicModel model, IGameClient gameClient) : base(model, gameClient)
+		{
+		}
+
+		public IObservable<MwResponse> Request(
+			MwRocketRequest requestRocket,
+			MwRequest request = null,
+			bool addConnection = true,
+			int place = 0,
+			bool forceSubscribe = false)
+		{
+			if (requestRocket == null)
+			{
+				return Observable.Throw<MwResponse>(new TcpException(ETcpExceptionType.RequestIsNull,
+					$"RocketGameRequest Request is null"));
+			}
+
+			requestRocket.Trx = requestRocket.Trx.CheckAndGetTrx();
+			requestRocket.Token = Model.Get("Token", ByteString.Empty);
+
+			if (request == null)
+			{
+				request = new MwRequest();
+			}
+
+			request.Module = _gameModule;
+			request.RequestRocket = requestRocket;
+
+			return Client.RequestWithSubscribe(request, requestRocket.Trx, addConnection ? _gameModule : (PModule?)null, forceSubscribe).Select(res =>
+			{
+				if (res.ResponseRocket == null)
+				{
+					throw new TcpException(ETcpExceptionType.ResponseIsNull, $"RocketGameResponse is null");
+				}
+
+				return res;
+			});
+		}
+	}
+}

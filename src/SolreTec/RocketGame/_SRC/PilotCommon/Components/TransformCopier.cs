@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace SolreTec.RocketGame._SRC.PilotCommon.Components
+{
+    public class TransformCopier : MonoBehaviour
+    {
+        [SerializeField]
+        private Transform _target;
+        [SerializeField]
+        private Vector3 _maxScale = new Vector3(1f, 1f, 1f);
+
+        private Transform _transform;
+
+        public void Start()
+        {
+            _transform = transform;
+        }
+
+        private void Update()
+        {
+            _transform.position = _target.position;
+            _transform.localScale = Vector3.Min(_target.localScale, _maxScale);
+        }
+        
+    }
+}
