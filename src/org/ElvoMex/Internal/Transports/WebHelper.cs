@@ -1,4 +1,3 @@
-using org.ElvoMex.Tools.Transports;
 using System;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,0 +1,10 @@
+namespace SolreTec.Common.Internal.Middleware
+{
+    public static class Constants
+    {
+        public static string OnChanged(string key)
+        {
+            return "On" + key + "Changed";
+        }
+    }
+}
