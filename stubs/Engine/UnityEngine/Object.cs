@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         private bool _destroyed;
 

@@ -19,6 +19,10 @@ namespace UnityEngine
             set => localPosition = parent == null ? value : value - parent.position;
         }
 
+        public int childCount => Children.Count;
+
+        public Transform GetChild(int index) => Children[index];
+
         public void SetParent(Transform newParent)
         {
             parent?.Children.Remove(this);

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SolreTec.Common
+{
+    public static class Cfg
+    {
+        public static string PathInfoFolder => Application.persistentDataPath;
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace org.ElvoMex.Core.Translation
+{
+    public static class Text
+    {
+        private static Dictionary<string, string> _translations;
+
+        public static string Get(string key, params object[] args)
+        {
+            _translations ??= JsonSerializer.Deserialize<Dictionary<string, string>>(
+                typeof(Text).Assembly.GetManifestResourceStream("translations.json"));
+            return _translations.TryGetValue(key, out var text) ? string.Format(text, args) : key;
+        }
+    }
+}
