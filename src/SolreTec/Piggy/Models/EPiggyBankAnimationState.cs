@@ -1,0 +1,9 @@
+namespace SolreTec.Piggy.Models
+{
+    public enum EPiggyBankAnimationState
+    {
+        Idle,
+        InBreakProccess,
+        Broken
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace SolreTec.RocketGame.Skin
+{
+    public interface ISkinBuilder
+    {
+        void Initialize();
+
+        void UpdateSkin(IList<int> skinParams);
+    }
+}
