@@ -1,4 +1,5 @@
 // Stand-in for Unity's player loop: the example and the tests call Tick once a frame.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,6 +9,7 @@ namespace UnityEngine
     {
         internal static readonly List<MonoBehaviour> Behaviours = new();
         internal static readonly List<Coroutine> Coroutines = new();
+        internal static readonly List<Action> FrameActions = new();
 
         public static void Tick(float deltaTime = 1f / 60f)
         {
@@ -33,6 +35,10 @@ namespace UnityEngine
             }
 
             Coroutines.RemoveAll(c => c.Done || !c.Owner);
+            foreach (var action in FrameActions.ToList())
+            {
+                action();
+            }
         }
 
         public static void Run(float seconds, float deltaTime = 1f / 60f)

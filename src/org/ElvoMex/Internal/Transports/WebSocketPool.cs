@@ -1,4 +1,3 @@
-using org.ElvoMex.Tools.Transports;
 using System.Collections.Generic;
 using UnityEngine;
 using WebSocketConnection = MikeSchweitzer.WebSocket.WebSocketConnection;
