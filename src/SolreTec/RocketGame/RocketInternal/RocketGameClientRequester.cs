@@ -1,3 +1,4 @@
+using System;
 using Google.Protobuf;
 using org.ElvoMex.Tools.Internal.Proto.Common;
 using SolreTec.Common.Internal.Client;

@@ -9,5 +9,8 @@ namespace SolreTec.Common.Internal.Middleware
     public class MwBet
     {
         public MwBetStatus Status { get; set; }
+        public string Token { get; set; }
+        public ulong Bet { get; set; }
+        public long Win { get; set; }
     }
 }
