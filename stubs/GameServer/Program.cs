@@ -1,6 +1,7 @@
 // Stand-in for the game server: answers PWebModuleRequest over HTTP and pushes rocket events over a WebSocket, from a round clock of its own.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.WebSockets;
 using System.Threading;
@@ -18,7 +19,9 @@ var rounds = new RoundClock();
 
 app.MapPost("/api", async (HttpContext context) =>
 {
-    var request = PWebModuleRequest.Parser.ParseFrom(context.Request.Body);
+    using var body = new MemoryStream();
+    await context.Request.Body.CopyToAsync(body);
+    var request = PWebModuleRequest.Parser.ParseFrom(body.ToArray());
     var response = new PWebModuleResponse { Trx = request.Trx, RocketGeneratorState = rounds.State() };
     response.RocketModuleState = new PModuleRocketState { CurrentBets = rounds.Stakes() };
     response.RocketModuleState.History.AddRange(rounds.History);
@@ -50,7 +53,7 @@ app.Map("/ws", async (HttpContext context) =>
             }
         }
     });
-    while (socket.State == WebSocketState.Open)
+    while (socket.State == WebSocketState.Open && !context.RequestAborted.IsCancellationRequested)
     {
         await Task.Delay(500);
         string[] modules;
@@ -62,7 +65,7 @@ app.Map("/ws", async (HttpContext context) =>
         foreach (var module in modules)
         {
             var packet = new PTcpModule { Module = module, Event = new PWebModuleEvent { Module = module, RocketGeneratorState = rounds.State(), RocketGeneratorStakes = rounds.Stakes() } };
-            await socket.SendAsync(packet.ToByteArray(), WebSocketMessageType.Binary, true, CancellationToken.None);
+            await socket.SendAsync(packet.ToByteArray(), WebSocketMessageType.Binary, true, CancellationToken.None).ContinueWith(_ => { });
         }
     }
 });
