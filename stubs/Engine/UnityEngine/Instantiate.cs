@@ -82,7 +82,7 @@ namespace UnityEngine
                     }
 
                     return copy;
-                case not null when value.GetType().IsClass && value.GetType().IsSerializable && value is not string:
+                case not null when value.GetType().IsClass && value.GetType().IsDefined(typeof(SerializableAttribute), false) && value is not string:
                     var instance = RuntimeHelpers.GetUninitializedObject(value.GetType());
                     foreach (var field in SerializedFields(value.GetType()))
                     {

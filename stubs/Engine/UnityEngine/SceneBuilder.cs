@@ -75,7 +75,7 @@ namespace UnityEngine
                 return component;
             }
 
-            if (type.IsClass && (typeof(Object).IsAssignableFrom(type) || type.IsSerializable))
+            if (type.IsClass && (typeof(Object).IsAssignableFrom(type) || type.IsDefined(typeof(SerializableAttribute), false)))
             {
                 var instance = Activator.CreateInstance(type, true);
                 Fill(instance, owner, depth + 1);
