@@ -64,7 +64,7 @@ namespace Tests
             _answers["r5"] = Answer(2, PEventGameState.Play, 30000, 0);
 
             Send(requester, "r1");
-            Helpers.RunUntil(() => Model.Instance.Get<MwGameState>("State")?.CurrentTime == 9000);
+            Helpers.RunUntil(() => Model.Instance.Get<MwGameState>("State")?.CurrentTime == 9000 && Model.Instance.Get<List<long>>("History") != null);
             Assert.Equal(("rtp", 100L), (Model.Instance.Get<string>("RTP"), Model.Instance.Get<long>("TickTime")));
             Assert.Equal("bot1", Model.Instance.Get<List<PlayerBot>>("BotsLocal").Single().Token);
             Assert.True(Model.Instance.Get<bool>("BackToLobbyBlock"));
@@ -126,7 +126,7 @@ namespace Tests
                 while ((await socket.ReceiveAsync(buffer, default)).MessageType != WebSocketMessageType.Close)
                 {
                     _subscribes++;
-                    var state = new PRocketGeneratorState { UniqueId = 1, Status = (int)PEventGameState.Play, CurrentTime = 9000, StateName = "rtp" };
+                    var state = new PRocketGeneratorState { UniqueId = 1, Status = (int)PEventGameState.Play, CurrentTime = 9000, TickInterval = 100, StateName = "rtp" };
                     var packet = new PTcpModule { Event = new PWebModuleEvent { RocketGeneratorState = state } };
                     await socket.SendAsync(packet.ToByteArray(), WebSocketMessageType.Binary, true, default);
                 }

@@ -7,12 +7,6 @@ namespace log4uni
     {
         private static readonly ILog _log = LogManager.GetLogger("Unity");
 
-        public static void Debug(object message) => _log.Debug(message);
-
         public static void Info(object message) => _log.Info(message);
-
-        public static void Warn(object message) => _log.Warn(message);
-
-        public static void Error(object message) => _log.Error(message);
     }
 }
