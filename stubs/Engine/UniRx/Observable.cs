@@ -48,9 +48,7 @@ namespace UniRx
         public static IObservable<long> EveryUpdate() => Rx.Create<long>(observer =>
         {
             var frame = 0L;
-            Action onFrame = () => observer.OnNext(frame++);
-            EngineLoop.FrameActions.Add(onFrame);
-            return Disposable.Create(() => EngineLoop.FrameActions.Remove(onFrame));
+            return OnEveryFrame(() => observer.OnNext(frame++));
         });
 
         public static IObservable<T> FromCoroutine<T>(Func<IObserver<T>, CancellationToken, IEnumerator> coroutine) => Rx.Create<T>(observer =>
@@ -71,6 +69,12 @@ namespace UniRx
 
         public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Timeout(source, dueTime, _frameScheduler);
 
+        private static IDisposable OnEveryFrame(Action onFrame)
+        {
+            EngineLoop.FrameActions.Add(onFrame);
+            return Disposable.Create(() => EngineLoop.FrameActions.Remove(onFrame));
+        }
+
         private sealed class FrameScheduler : LocalScheduler
         {
             public override DateTimeOffset Now => DateTimeOffset.UnixEpoch.AddSeconds(Time.time);
@@ -78,17 +82,16 @@ namespace UniRx
             public override IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action)
             {
                 var due = Time.time + (float)dueTime.TotalSeconds;
-                Action onFrame = null;
-                onFrame = () =>
+                IDisposable subscription = null;
+                subscription = OnEveryFrame(() =>
                 {
                     if (Time.time >= due)
                     {
-                        EngineLoop.FrameActions.Remove(onFrame);
+                        subscription.Dispose();
                         action(this, state);
                     }
-                };
-                EngineLoop.FrameActions.Add(onFrame);
-                return Disposable.Create(() => EngineLoop.FrameActions.Remove(onFrame));
+                });
+                return subscription;
             }
         }
     }
