@@ -50,13 +50,14 @@ namespace Tests
         public void TopWinPlatesShowWinsWithOptionsTextsAndGlow()
         {
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            Model.Set("TopWins", new List<MwPlinkoTopWinData>
+            var wins = new List<MwPlinkoTopWinData>
             {
                 new() { Guid = Guid.NewGuid(), Value = 12345, CreatedAt = now - 2 * 86400 - 60 },
                 new() { Guid = Guid.NewGuid(), Value = 2000, CreatedAt = now - 3 * 3600 - 60 },
                 new() { Guid = Guid.NewGuid(), Value = 999, CreatedAt = now - 5 * 60 - 1 },
                 new() { Guid = Guid.NewGuid(), Value = 5, CreatedAt = now }
-            });
+            };
+            Model.Set("TopWins", wins);
             var list = Helpers.Create<TopWinPlatesList>(("_itemPrefab", CreatePlatePrefab()));
             EngineLoop.Run(0.3f);
 
@@ -85,6 +86,9 @@ namespace Tests
             }
 
             Assert.Contains("01233210", string.Concat(glowOrder));
+
+            Model.Set("TopWins", wins.Prepend(new MwPlinkoTopWinData { Guid = Guid.NewGuid(), Value = 50000, CreatedAt = now }).ToList());
+            Assert.Equal(new[] { "123.45", "20.00", "9.99", "0.05", "500.00" }, Enumerable.Range(0, 5).Select(i => Child<TMP_Text>(list.transform.GetChild(i).GetComponent<TopWinPlate>(), "value").text));
 
             Model.Set("TopWins", new List<MwPlinkoTopWinData>());
             Assert.False(list.gameObject.activeSelf);

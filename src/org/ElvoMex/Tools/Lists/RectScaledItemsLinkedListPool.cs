@@ -19,13 +19,18 @@ namespace org.ElvoMex.Tools.Lists
         protected void RefreshList(List<TData> dataList)
         {
             var free = new List<TItem>(_items);
+            var kept = new List<TItem>();
+            foreach (var data in dataList)
+            {
+                var item = free.FirstOrDefault(i => i.Data != null && i.EqualsItem(data));
+                free.Remove(item);
+                kept.Add(item);
+            }
+
             _items.Clear();
             foreach (var data in dataList)
             {
-                var item = free.FirstOrDefault(i => i.Data != null && i.EqualsItem(data))
-                    ?? free.FirstOrDefault(i => i.Data == null)
-                    ?? free.FirstOrDefault()
-                    ?? Instantiate(_itemPrefab, transform);
+                var item = kept[_items.Count] ?? free.FirstOrDefault() ?? Instantiate(_itemPrefab, transform);
                 free.Remove(item);
                 _items.Add(item);
                 item.GameObject.SetActive(true);
