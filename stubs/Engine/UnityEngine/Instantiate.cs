@@ -53,6 +53,11 @@ namespace UnityEngine
 
             clone.transform.localPosition = source.transform.localPosition;
             clone.transform.localScale = source.transform.localScale;
+            if (source.transform is RectTransform rect)
+            {
+                ((RectTransform)clone.transform).sizeDelta = rect.sizeDelta;
+            }
+
             map[source] = clone;
             map[source.transform] = clone.transform;
             foreach (var component in source.GetComponents<Component>().Where(c => c is not Transform))
