@@ -53,7 +53,13 @@ namespace MikeSchweitzer.WebSocket
                 try
                 {
                     await socket.ConnectAsync(new Uri(Url), CancellationToken.None);
-                    _mainThread.Enqueue(() => SetState(WebSocketState.Connected));
+                    _mainThread.Enqueue(() =>
+                    {
+                        if (socket == _socket && State == WebSocketState.Connecting)
+                        {
+                            SetState(WebSocketState.Connected);
+                        }
+                    });
                     await Receive(socket);
                 }
                 catch (Exception ex)
@@ -86,7 +92,8 @@ namespace MikeSchweitzer.WebSocket
 
             SetState(WebSocketState.Disconnecting);
             var socket = _socket;
-            _ = socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).ContinueWith(_ => socket.Abort());
+            var closing = socket.State == System.Net.WebSockets.WebSocketState.Open ? socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None) : Task.CompletedTask;
+            _ = closing.ContinueWith(_ => socket.Abort());
         }
 
         public void AddOutgoingMessage(byte[] bytes)
