@@ -21,7 +21,6 @@ SceneBuilder.Create<RocketSkinBuilder>();
 SceneBuilder.Create<TransformCopier>();
 SceneBuilder.Create<PiggyBankView>();
 SceneBuilder.Create<PiggyResultTextView>();
-SceneBuilder.Create<PiggyHolesListView>();
 SceneBuilder.Create<WinResultAnchor>();
 SceneBuilder.Create<ObjectPosMover>();
 SceneBuilder.Create<TopWinDataController>();

@@ -53,7 +53,7 @@ app.Map("/ws", async (HttpContext context) =>
             }
         }
     });
-    while (socket.State == WebSocketState.Open && !context.RequestAborted.IsCancellationRequested)
+    while (socket.State == WebSocketState.Open && !context.RequestAborted.IsCancellationRequested && !app.Lifetime.ApplicationStopping.IsCancellationRequested)
     {
         await Task.Delay(500);
         string[] modules;
