@@ -61,7 +61,8 @@ namespace Tests
             var list = Helpers.Create<TopWinPlatesList>(("_itemPrefab", CreatePlatePrefab()));
             EngineLoop.Run(0.3f);
 
-            var plates = Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).GetComponent<TopWinPlate>()).ToList();
+            List<TopWinPlate> Plates() => Enumerable.Range(0, list.transform.childCount).Select(i => list.transform.GetChild(i).GetComponent<TopWinPlate>()).ToList();
+            var plates = Plates();
             Assert.Equal(4, plates.Count);
             Assert.Equal(new[] { "123.45", "20.00", "9.99", "0.05" }, plates.Select(p => Child<TMP_Text>(p, "value").text));
             Assert.Equal(new[] { "2 d. ago", "3 h. ago", "5 min. ago", "just now" }, plates.Select(p => Child<TMP_Text>(p, "time").text));
@@ -88,7 +89,7 @@ namespace Tests
             Assert.Contains("01233210", string.Concat(glowOrder));
 
             Model.Set("TopWins", wins.Prepend(new MwPlinkoTopWinData { Guid = Guid.NewGuid(), Value = 50000, CreatedAt = now }).ToList());
-            Assert.Equal(new[] { "123.45", "20.00", "9.99", "0.05", "500.00" }, Enumerable.Range(0, 5).Select(i => Child<TMP_Text>(list.transform.GetChild(i).GetComponent<TopWinPlate>(), "value").text));
+            Assert.Equal(new[] { "123.45", "20.00", "9.99", "0.05", "500.00" }, Plates().Select(p => Child<TMP_Text>(p, "value").text));
 
             Model.Set("TopWins", new List<MwPlinkoTopWinData>());
             Assert.False(list.gameObject.activeSelf);
