@@ -155,6 +155,10 @@ namespace Tests
             builder.UpdateSkin(null);
             Assert.Same(skins[1][0], images[1][0].sprite);
             Assert.True(images[1][0].enabled);
+
+            builder.UpdateSkin(new[] { 1 });
+            Assert.All(images[0], i => Assert.Same(skins[0][1], i.sprite));
+            Assert.Same(skins[1][0], images[1][0].sprite);
         }
     }
 }
