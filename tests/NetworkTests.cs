@@ -81,13 +81,16 @@ namespace Tests
             Info got = null;
             Info posted = null;
             Exception error = null;
+            byte[] bytes = null;
             rest.Get<Info>("/info").Subscribe(i => got = i);
             rest.Post<Info>("/echo", "{\"name\":\"rocket\"}").Subscribe(i => posted = i);
             rest.Get<Info>("/missing").Subscribe(_ => { }, e => error = e);
+            rest.PostAndGetBytes("/echo", new ArraySegment<byte>(Encoding.UTF8.GetBytes("[ok]"), 1, 2)).Subscribe(b => bytes = b);
 
-            Helpers.RunUntil(() => got != null && posted != null && error != null);
+            Helpers.RunUntil(() => got != null && posted != null && error != null && bytes != null);
             Assert.Equal(("pilot", "abc"), (got.name, got.header));
             Assert.Equal("rocket", posted.name);
+            Assert.Equal("ok", Encoding.UTF8.GetString(bytes));
             Assert.Equal(404, Assert.IsType<HttpProtoException>(error).StatusCode);
         }
 

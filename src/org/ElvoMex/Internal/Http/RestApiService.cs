@@ -79,6 +79,7 @@ namespace org.ElvoMex.Internal.Http
             if (token.IsCancellationRequested)
             {
                 request.Abort();
+                request.Dispose();
                 observer.OnError(new HttpProtoException("Canceled"));
                 yield break;
             }
@@ -102,9 +103,9 @@ namespace org.ElvoMex.Internal.Http
             CancellationToken token = default)
         {
             var url = $"{_baseUrl}{point}";
-            _logger.Debug($"POST {url}, {bodyRaw.Array.Length}");
+            _logger.Debug($"POST {url}, {bodyRaw.Count}");
             var request = new UnityWebRequest(url, "POST");
-            request.uploadHandler = new UploadHandlerRaw(bodyRaw.Array);
+            request.uploadHandler = new UploadHandlerRaw(bodyRaw.ToArray());
             request.downloadHandler = new DownloadHandlerBuffer();
             request.timeout = 5;
 
@@ -122,6 +123,7 @@ namespace org.ElvoMex.Internal.Http
             if (token.IsCancellationRequested)
             {
                 request.Abort();
+                request.Dispose();
                 observer.OnError(new HttpProtoException("Canceled"));
                 yield break;
             }
