@@ -48,6 +48,12 @@ namespace Tests
             _answers["bare"] = (0, new PWebModuleResponse { Trx = "bare" });
             requester.Request(Rocket("bare"), addConnection: false).Subscribe(_ => { }, e => error = e);
             Helpers.RunUntil(() => error is TcpException { Type: ETcpExceptionType.ResponseIsNull });
+
+            var historyOnly = new PWebModuleResponse { RocketModuleState = new PModuleRocketState() };
+            historyOnly.RocketModuleState.History.Add(new long[] { 7, 8 });
+            _answers["history"] = (0, historyOnly);
+            requester.Request(Rocket("history"), addConnection: false).Subscribe(_ => { });
+            Helpers.RunUntil(() => Model.Instance.Get<List<long>>("History")?.SequenceEqual(new long[] { 7, 8 }) == true);
         }
 
         [Fact]

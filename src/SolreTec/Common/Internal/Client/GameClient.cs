@@ -108,7 +108,7 @@ namespace SolreTec.Common.Internal.Client
 
         private static MwRocketResponse ToRocketResponse(PRocketGeneratorState state, PRocketGeneratorStakes stakes, IEnumerable<long> history)
         {
-            if (state == null && stakes == null)
+            if (state == null && stakes == null && history == null)
             {
                 return null;
             }
