@@ -9,8 +9,12 @@ namespace org.ElvoMex.Core.Translation
 
         public static string Get(string key, params object[] args)
         {
-            _translations ??= JsonSerializer.Deserialize<Dictionary<string, string>>(
-                typeof(Text).Assembly.GetManifestResourceStream("translations.json"));
+            if (_translations == null)
+            {
+                using var stream = typeof(Text).Assembly.GetManifestResourceStream("translations.json");
+                _translations = JsonSerializer.Deserialize<Dictionary<string, string>>(stream);
+            }
+
             return _translations.TryGetValue(key, out var text) ? string.Format(text, args) : key;
         }
     }
