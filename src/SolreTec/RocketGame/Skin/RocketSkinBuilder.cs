@@ -148,9 +148,9 @@ namespace SolreTec.RocketGame.Skin
         {
             _rocketElementsMap = new Dictionary<int, Image[]>();
 
-            foreach (var sm in _rocketElements)
+            foreach (var rocketElement in _rocketElements)
             {
-                _rocketElementsMap.Add((int)sm.Type, sm.Images);
+                _rocketElementsMap.Add((int)rocketElement.Type, rocketElement.Images);
             }
         }
 

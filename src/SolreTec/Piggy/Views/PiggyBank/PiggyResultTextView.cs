@@ -55,7 +55,7 @@ namespace SolreTec.Piggy.Views.PiggyBank
         {
             _textAnim.Play();
 
-            _textView.text = GetTotalGotScoreTest(0);
+            _textView.text = GetTotalGotScoreText(0);
             _textView.transform.localScale = Vector3.zero;
 
             SetPiggyBankAnimationState(EPiggyBankAnimationState.InBreakProccess);
@@ -66,7 +66,7 @@ namespace SolreTec.Piggy.Views.PiggyBank
                 .Wait(_flyParticlesTime - FLY_PARTICLES_TIME_SHIFT)
                 .EasingLinear((_flyParticlesCount - 1) * _flyParticlesIntervals + FLY_PARTICLES_TIME_SHIFT, 0f, 1f, progress =>
                 {
-                    _textView.text = GetTotalGotScoreTest((long)Mathf.Lerp(0f, _currentGameReward, progress));
+                    _textView.text = GetTotalGotScoreText((long)Mathf.Lerp(0f, _currentGameReward, progress));
                     var scaleValue = _scaleAnimationCurve.Evaluate(progress);
                     _textView.transform.localScale = new Vector3(scaleValue, scaleValue, scaleValue);
                 })
@@ -86,7 +86,7 @@ namespace SolreTec.Piggy.Views.PiggyBank
                 });
         }
 
-        private string GetTotalGotScoreTest(long scores)
+        private string GetTotalGotScoreText(long scores)
         {
             return scores <= 0 ? string.Empty : ("+" + GameUtils.FormatValue(scores));
         }
