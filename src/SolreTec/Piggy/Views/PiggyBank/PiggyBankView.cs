@@ -310,7 +310,7 @@ namespace SolreTec.Piggy.Views.PiggyBank
             _puffParticlesList.Add(nextPuff);
             nextPuff.ParticleSystem.Clear();
             nextPuff.ParticleSystem.Play();
-            var path = (CPath)null;
+            CPath path = null;
             path = nextPuff.PlayAndSetOnStop(() =>
             {
                 nextPuff.ParticleSystem.Stop();

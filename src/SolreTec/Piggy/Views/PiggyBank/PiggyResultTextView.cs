@@ -100,7 +100,7 @@ namespace SolreTec.Piggy.Views.PiggyBank
 
         private void FlyParticles()
         {
-            var globalParent = Model.Get("ParticlesContainer", (Transform)transform);
+            var globalParent = Model.Get("ParticlesContainer", transform);
             foreach (var particle in _particles)
             {
                 particle.CollectAnimated(

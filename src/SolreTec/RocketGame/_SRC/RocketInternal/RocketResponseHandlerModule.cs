@@ -110,7 +110,7 @@ namespace SolreTec.RocketGame._SRC.RocketInternal
             }
             else
             {
-                Log.Warn($"Current bets is not updated (expired request) = {(object)bets}");
+                Log.Warn($"Current bets is not updated (expired request) = {bets}");
             }
         }
         
